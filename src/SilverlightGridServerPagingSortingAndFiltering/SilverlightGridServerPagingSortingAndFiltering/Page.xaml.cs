@@ -7,7 +7,7 @@ using System.Windows.Media.Animation;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using System.Data.Services.Client;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Reflection;
 using System.Windows.Browser;
 using Telerik.Windows.Controls;
@@ -51,7 +51,7 @@ namespace SilverlightGridServerPagingSortingAndFiltering
         private void BeginExecute()
         {
             DataServiceContext dataServiceContext
-                = new DataServiceContext(new Uri("WebDataService1.svc", UriKind.Relative));
+                = new DataServiceContext(new Uri(HtmlPage.Document.DocumentUri, "WebDataService1.svc"));
             IQueryable<ServiceReference1.Customers> customersQuery = dataServiceContext.CreateQuery<ServiceReference1.Customers>("Customers");
 
             if (!string.IsNullOrEmpty(sortColumnName))

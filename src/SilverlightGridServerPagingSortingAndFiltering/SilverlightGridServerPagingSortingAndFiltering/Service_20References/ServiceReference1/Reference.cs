@@ -50,6 +50,20 @@ namespace SilverlightGridServerPagingSortingAndFiltering.ServiceReference1 {
             base.AddObject("Customers", customers);
         }
     }
+    [global::System.Data.Services.Common.DataServiceKeyAttribute("CustomerID")]
+    public class Customers {
+        public string CustomerID { get; set; }
+        public string CompanyName { get; set; }
+        public string ContactName { get; set; }
+        public string ContactTitle { get; set; }
+        public string Address { get; set; }
+        public string City { get; set; }
+        public string Region { get; set; }
+        public string PostalCode { get; set; }
+        public string Country { get; set; }
+        public string Phone { get; set; }
+        public string Fax { get; set; }
+    }
 }
 
 #pragma warning restore 1591
