@@ -74,14 +74,14 @@ namespace Tests
                 typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(grid, new[] { new DataGridViewCellMouseEventArgs(5, -1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
                 Expect(seconds[i - 1], () => grid.Rows[1].Cells[0].Value);
-                Expect((SortOrder)(i % 3), () => grid.Columns["City"].HeaderCell.SortGlyphDirection);
+                Expect((SortOrder)(i % 3), () => grid.Columns[5].HeaderCell.SortGlyphDirection);
             }
         }
 
         [Theory]
         [InlineData(1, 0, "on", "ANTON BLONP BONAP")]
         [InlineData(5, 1, "London", "AROUT BSBEV")]
-        [InlineData(5, 2, "M", "ANATR ANTON BLAUS BLONP BOLID BONAP BOTTM CENTC COMMI")]
+        [InlineData(5, 2, "S", "BLONP BOTTM COMMI")]
         [InlineData(5, 3, "C", "ALFKI CACTU CHOPS")]
         public void Filter(int column, int function, string text, string ids)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the Silverlight 2 runtime and its browser plug-in (Main: Silverlight.exe <app dll> <address of the hosting page>), drawn with Windows Forms.
+// Stand-in for the Silverlight 2 runtime and plug-in, drawn with Windows Forms.
 using System.Collections;
 using System.Linq;
 using System.Reflection;
@@ -50,12 +50,7 @@ namespace System.Windows
     {
         const BindingFlags Members = BindingFlags.NonPublic | BindingFlags.Instance;
 
-        public Application()
-        {
-            Current = this;
-        }
-
-        public static Application Current { get; private set; }
+        public static Application Current;
         public UIElement RootVisual { get; set; }
         public event EventHandler<StartupEventArgs> Startup;
         public event EventHandler Exit;
@@ -71,7 +66,7 @@ namespace System.Windows
         {
             Browser.HtmlPage.Document.DocumentUri = new Uri(pageAddress);
             Type type = Assembly.LoadFrom(appPath).GetTypes().First(t => t.IsSubclassOf(typeof(Application)));
-            Application app = (Application)Activator.CreateInstance(type);
+            Application app = Current = (Application)Activator.CreateInstance(type);
             app.Startup(app, new StartupEventArgs());
             Forms.Form form = new Forms.Form { Text = type.Namespace, Width = 800, Height = 400 };
             app.RootVisual.Control.Dock = Forms.DockStyle.Fill;
@@ -133,8 +128,7 @@ namespace System.Windows
                 }
                 else if (!name.Contains("."))
                 {
-                    string space = child.Name.NamespaceName.StartsWith("clr-namespace:") ? child.Name.NamespaceName.Substring(14).Split(';')[0] : "System.Windows.Controls";
-                    UIElement item = (UIElement)Activator.CreateInstance(typeof(UIElement).Assembly.GetType(space + "." + name));
+                    UIElement item = (UIElement)Activator.CreateInstance(typeof(UIElement).Assembly.GetTypes().First(t => t.Name == name));
                     Load(component, item, child);
                     ((UIElement)target).Add(item);
                 }
@@ -256,11 +250,6 @@ namespace System.Windows.Controls
             bar.ValueChanged += (sender, e) => ValueChanged(this, new RoutedPropertyChangedEventArgs<double> { NewValue = bar.Value });
         }
 
-        public double Minimum
-        {
-            set { bar.Minimum = (int)value; }
-        }
-
         public double Maximum
         {
             get { return bar.Maximum; }
@@ -278,18 +267,16 @@ namespace System.Windows.Controls
 
 namespace System.Windows.Threading
 {
-    public class Dispatcher
+    public class Dispatcher : Forms.Control
     {
-        Forms.Control control = new Forms.Control();
-
         internal Dispatcher()
         {
-            control.CreateControl();
+            CreateControl();
         }
 
         public void BeginInvoke(Action action)
         {
-            control.BeginInvoke(new Action(() =>
+            base.BeginInvoke(new Action(() =>
             {
                 try
                 {
@@ -304,7 +291,7 @@ namespace System.Windows.Threading
 
         internal void Invoke(Action action)
         {
-            control.Invoke(action);
+            base.Invoke(action);
         }
     }
 

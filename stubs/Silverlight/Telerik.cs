@@ -20,7 +20,7 @@ namespace Telerik.Windows.Controls.GridView
 {
     public class SortingRequestedEventArgs : EventArgs
     {
-        public string SortPropertyName { get; internal set; }
+        public string SortPropertyName { get; set; }
         public SortingState SortOrder { get; set; }
         public bool Handled { get; set; }
     }

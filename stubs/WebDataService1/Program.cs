@@ -1,4 +1,4 @@
-// Stand-in for WebDataService1.svc, the ADO.NET Data Service over Northwind: Customers and Count, over the rows it ships.
+// Stand-in for WebDataService1.svc, the ADO.NET Data Service over Northwind.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,7 +19,7 @@ namespace WebDataService1
 
         public static void Main(string[] args)
         {
-            IEnumerable<string[]> customers = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "northwind-customers.tsv"))
+            string[][] customers = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "northwind-customers.tsv"))
                 .Select(line => line.Split('\t').Select(field => field == "" ? null : field).ToArray()).ToArray();
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(args[0]);
@@ -31,8 +31,7 @@ namespace WebDataService1
                 XElement answer;
                 if (context.Request.Url.AbsolutePath.EndsWith("/Count"))
                 {
-                    string where = query("where").Trim('\'').Replace("''", "'");
-                    answer = new XElement(D + "Count", Filter(customers, where, "^it\\.(\\w+) (\\S+) \"%?(.*?)%?\"$", "\"").Count());
+                    answer = new XElement(D + "Count", Filter(customers, query("where").Trim('\'').Replace("''", "'"), "^it\\.(\\w+) (\\S+) \"%?(.*?)%?\"$", "\"").Count());
                 }
                 else
                 {

@@ -1,6 +1,6 @@
 namespace SilverlightGridServerPagingSortingAndFiltering
 {
-    public partial class App : System.Windows.Application
+    public partial class App
     {
         public void InitializeComponent()
         {

@@ -2,7 +2,7 @@ using System.Windows.Controls;
 
 namespace SilverlightGridServerPagingSortingAndFiltering
 {
-    public partial class Page : UserControl
+    public partial class Page
     {
         internal Grid LayoutRoot;
         internal ComboBox ComboBox2;
