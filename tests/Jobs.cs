@@ -68,6 +68,8 @@ namespace Tests
         [Fact]
         public void Sort()
         {
+            ClickFilter("");
+            Expect(First, 14);
             string[] seconds = { "CHOPS", "BLONP", "ANATR" };
             for (int i = 1; i < 4; i++)
             {

@@ -40,13 +40,13 @@ namespace Telerik.Windows.Controls
         public SortingState SortingState
         {
             get { return (SortingState)Column.HeaderCell.SortGlyphDirection; }
-            set { Column.HeaderCell.SortGlyphDirection = (SortOrder)value; }
+            set { Column.HeaderCell.SortGlyphDirection = (SortOrder)value; Column.DataGridView.Invalidate(); }
         }
     }
 
     public class RadGridView : UIElement
     {
-        DataGridView grid = new DataGridView { ReadOnly = true, AllowUserToAddRows = false };
+        DataGridView grid = new DataGridView { AllowUserToAddRows = false };
 
         public RadGridView()
         {
@@ -58,7 +58,7 @@ namespace Telerik.Windows.Controls
             };
         }
 
-        public GridViewItemsControl ItemsControl { get; private set; }
+        public GridViewItemsControl ItemsControl { get; } = new GridViewItemsControl();
         public Dictionary<string, GridViewColumn> Columns { get; private set; }
 
         public object ItemsSource
@@ -68,7 +68,6 @@ namespace Telerik.Windows.Controls
                 Dispatcher.Invoke(() =>
                 {
                     grid.DataSource = value;
-                    ItemsControl = new GridViewItemsControl();
                     Columns = new Dictionary<string, GridViewColumn>();
                     foreach (DataGridViewColumn column in grid.Columns)
                     {

@@ -82,6 +82,7 @@ namespace SilverlightGridServerPagingSortingAndFiltering
 
             Dispatcher.BeginInvoke(() =>
             {
+                RadGridView1.ItemsControl.SortingRequested -= new EventHandler<SortingRequestedEventArgs>(ItemsControl_SortingRequested);
                 RadGridView1.ItemsControl.SortingRequested += new EventHandler<SortingRequestedEventArgs>(ItemsControl_SortingRequested);
                 if (!string.IsNullOrEmpty(sortColumnName))
                 {
