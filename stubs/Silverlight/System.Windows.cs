@@ -319,17 +319,3 @@ namespace System.Windows.Browser
         }
     }
 }
-
-namespace System.Windows.Ink
-{
-    public class Stroke
-    {
-    }
-}
-
-namespace System.Windows.Media.Animation
-{
-    public class Storyboard
-    {
-    }
-}
