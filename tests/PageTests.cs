@@ -9,19 +9,19 @@ using Xunit;
 
 namespace Tests
 {
-    public class Jobs
+    public class PageTests
     {
         const string First = "ALFKI ANATR ANTON AROUT BERGS BLAUS BLONP BOLID BONAP BOTTM";
         readonly Page page;
         readonly DataGridView grid;
 
-        static Jobs()
+        static PageTests()
         {
             new Thread(() => WebDataService1.Program.Main(new[] { "http://localhost:8089/" })) { IsBackground = true }.Start();
             Thread.Sleep(1000);
         }
 
-        public Jobs()
+        public PageTests()
         {
             System.Windows.Application.Start(typeof(Page).Assembly.Location, "http://localhost:8089/").Show();
             page = (Page)System.Windows.Application.Current.RootVisual;
